@@ -82,6 +82,7 @@ namespace IXVEVO.Vision.HW.Detect
             {
                 // this is how we make sure that every plase we need the event sender will have it.
                 eventSender = value;
+                LogOut.EventSender = value;
             }
         }
 
