@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Management;
+using System.Text;
 using System.Xml;
 using IXVEVO.Vision.HW.Devices;
 using IXVEVO.Vision.HW.PCim;
@@ -105,7 +106,18 @@ namespace IXVEVO.Vision.HW.Detect
         internal string ReportAllFromDeviceManger(ReportTypes inComingType)
         {
             LogOut.Dbg3(800000 + RtnCDetect.Code, "Entering ReportAllFromDeviceManger()");
-            return "";
+            switch (inComingType)
+            {
+                case ReportTypes.TEXT:
+                    return FormatToText();
+                case ReportTypes.XML:
+                    return FormatToXML();
+                case ReportTypes.CSV:
+                    return FormatToCSV();
+                case ReportTypes.JSON:
+                default:
+                    return FormatToJSON();
+            }
         }
 
         internal string FormatToXML()
@@ -113,6 +125,21 @@ namespace IXVEVO.Vision.HW.Detect
             LogOut.Dbg3(800000 + RtnCDetect.Code, "Entering FormatToXML()");
             var tempString = "";
             var tempData = new XmlDocument();
+            XmlElement tmpRoot = tempData.CreateElement("Devices");
+            tempData.AppendChild(tmpRoot);
+            foreach (IDictionary<string, string> tmpRow in GetFormattedPNPEntityListWithConnections())
+            {
+                XmlElement tmpDevice = tempData.CreateElement("Device");
+                foreach (KeyValuePair<string, string> tmpValue in tmpRow)
+                {
+                    XmlElement tmpProperty = tempData.CreateElement("Property");
+                    tmpProperty.SetAttribute("Name", tmpValue.Key);
+                    tmpProperty.InnerText = tmpValue.Value;
+                    tmpDevice.AppendChild(tmpProperty);
+                }
+                tmpRoot.AppendChild(tmpDevice);
+            }
+            tempString = tempData.OuterXml;
             return tempString;
         }
 
@@ -120,19 +147,48 @@ namespace IXVEVO.Vision.HW.Detect
         {
             LogOut.Dbg3(800000 + RtnCDetect.Code, "Entering FormatToJSON()");
             var tempString = "";
-            return JsonConvert.SerializeObject("FormatToJSON", Newtonsoft.Json.Formatting.Indented);
+            return JsonConvert.SerializeObject(GetFormattedPNPEntityListWithConnections(), Newtonsoft.Json.Formatting.Indented);
         }
 
         internal string FormatToCSV()
         {
             LogOut.Dbg3(800000 + RtnCDetect.Code, "Entering FormatToCSV()");
-            return "";
+            StringBuilder tmpCSV = new StringBuilder();
+            foreach (IDictionary<string, string> tmpRow in GetFormattedPNPEntityListWithConnections())
+            {
+                // every row has the same properties: the first one gives the header row
+                if (tmpCSV.Length == 0)
+                {
+                    tmpCSV.AppendLine(JoinCSVLine(tmpRow.Keys));
+                }
+                tmpCSV.AppendLine(JoinCSVLine(tmpRow.Values));
+            }
+            return tmpCSV.ToString();
+        }
+
+        private static string JoinCSVLine(IEnumerable<string> inComing)
+        {
+            List<string> tmpFields = new List<string>();
+            foreach (string tmpField in inComing)
+            {
+                tmpFields.Add("\"" + tmpField.Replace("\"", "\"\"") + "\"");
+            }
+            return string.Join(",", tmpFields);
         }
 
         internal string FormatToText()
         {
             LogOut.Dbg3(800000 + RtnCDetect.Code, "Entering FormatToText()");
-            return "";
+            StringBuilder tmpText = new StringBuilder();
+            foreach (IDictionary<string, string> tmpRow in GetFormattedPNPEntityListWithConnections())
+            {
+                foreach (KeyValuePair<string, string> tmpValue in tmpRow)
+                {
+                    tmpText.AppendLine(string.Format("{0}: {1}", tmpValue.Key, tmpValue.Value));
+                }
+                tmpText.AppendLine();
+            }
+            return tmpText.ToString();
         }
 
         internal IList<IDictionary<string, string>> GetFormattedPNPEntityListWithConnections()

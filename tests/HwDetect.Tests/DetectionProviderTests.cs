@@ -1,9 +1,12 @@
+using System;
 using System.Collections.Generic;
 using System.Management;
+using System.Xml;
 
 using IXVEVO.Vision.HW.Devices;
 using IXVEVO.Vision.HW.Devices.Dock;
 using IXVEVO.Vision.Utils.Logging;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace IXVEVO.Vision.HW.Detect.Tests
@@ -184,6 +187,39 @@ namespace IXVEVO.Vision.HW.Detect.Tests
             Assert.Contains("Assign device type complete.", messages);
             Assert.Contains(50, percentages);
             Assert.Equal(100, percentages[percentages.Count - 1]);
+        }
+
+        [Fact]
+        public void ReportDeviceList_GivesEveryDeviceInEachFormatAfterAScan()
+        {
+            TestMachine.Write(TestMachine.Controller, TestMachine.RootHub, TestMachine.Dock);
+            DetectionProvider provider = new DetectionProvider();
+            Assert.Equal(string.Empty, provider.ReportDeviceList(ReportTypes.JSON));
+            provider.ScanDevicesAndAssignTypes();
+
+            JArray json = JArray.Parse(provider.ReportDeviceList(ReportTypes.JSON));
+            string text = provider.ReportDeviceList(ReportTypes.TEXT);
+            XmlDocument xml = new XmlDocument();
+            xml.LoadXml(provider.ReportDeviceList(ReportTypes.XML));
+            string[] csv = provider.ReportDeviceList(ReportTypes.CSV).Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(3, json.Count);
+            Assert.Equal(3, xml.SelectNodes("/Devices/Device").Count);
+            Assert.Equal(4, csv.Length);
+            Assert.Contains("\"DeviceID\"", csv[0]);
+            Assert.Contains("\"Name\"", csv[0]);
+            Assert.Contains("\"HardwareID[]\"", csv[0]);
+            string[][] devices = { TestMachine.Controller, TestMachine.RootHub, TestMachine.Dock };
+            for (int count = 0; count < devices.Length; count++)
+            {
+                Assert.Equal(devices[count][0], (string)json[count]["DeviceID"]);
+                Assert.Equal(devices[count][3], (string)json[count]["Name"]);
+                Assert.Contains("DeviceID: " + devices[count][0] + Environment.NewLine, text);
+                Assert.Contains("Name: " + devices[count][3] + Environment.NewLine, text);
+                Assert.Equal(devices[count][0], xml.SelectSingleNode(string.Format("/Devices/Device[{0}]/Property[@Name='DeviceID']", count + 1)).InnerText);
+                Assert.Equal(devices[count][3], xml.SelectSingleNode(string.Format("/Devices/Device[{0}]/Property[@Name='Name']", count + 1)).InnerText);
+                Assert.Contains("\"" + devices[count][0] + "\"", csv[count + 1]);
+                Assert.Contains("\"" + devices[count][3] + "\"", csv[count + 1]);
+            }
         }
     }
 }

@@ -161,6 +161,7 @@ namespace IXVEVO.Vision.HW.Detect
             IDeviceList returnValue = new DeviceList();
             IDeviceItem tempDeviceItem;
             IList<ItemProperties> pnpEntityItemPropertiesList = GetWin32PnpEntityList();
+            listCollected = true;
             foreach(ItemProperties tmpItemProperties in pnpEntityItemPropertiesList)
             {
                 tempDeviceItem = new DeviceItem(tmpItemProperties);
@@ -361,6 +362,7 @@ namespace IXVEVO.Vision.HW.Detect
             // insert any extra information
             currentPercentageHolder = setupDI.ResultItem.PercentComplete;
             returnValue = MergeCIMToDeviceList(returnValue, currentPercentageHolder, updateRangeHolder);
+            listCollected = true;
             // set outgoing result item to complete (0% new start) because setupDI's last event sender is from the last event
             EndProgress(updateRange);
             return returnValue;
