@@ -160,7 +160,6 @@ namespace IXVEVO.Vision.HW.Detect.Tests
             LogItem tree = provider.RunAction("MakeConnectionTree", null);
             Assert.Equal(typeof(IDeviceList), tree.DataType);
             Assert.Equal(6, ((IDeviceList)tree.Data).Count);
-            Assert.Same(provider.ResultItem, provider.RunAction("ScanSingleDevice", "301014E00"));
 
             LogItem unknown = provider.RunAction("NoSuchCommand", null);
             Assert.Equal(LogSeverity.Error, unknown.Severity);
@@ -220,6 +219,27 @@ namespace IXVEVO.Vision.HW.Detect.Tests
                 Assert.Contains("\"" + devices[count][0] + "\"", csv[count + 1]);
                 Assert.Contains("\"" + devices[count][3] + "\"", csv[count + 1]);
             }
+        }
+
+        [Fact]
+        public void ScanSingleDevice_SearchListHoldsThePluggedDeviceAndItsHubs()
+        {
+            TestMachine.Write(TestMachine.Controller, TestMachine.RootHub, TestMachine.Dock, TestMachine.Camera);
+            DetectionProvider provider = new DetectionProvider();
+            TestMachine.Write(TestMachine.All);
+
+            LogItem result = provider.RunAction("ScanSingleDevice", "301014E00");
+            Assert.Same(provider.ResultItem, result);
+            Assert.Contains("301014E00", result.LogMessage);
+            IDeviceList search = provider.SearchList;
+            Assert.Equal(new[] { TestMachine.Ethernet[0], TestMachine.Dock[0], TestMachine.RootHub[0], TestMachine.Controller[0] }, new[] { ((IDeviceItem)search[0]).DUID, ((IDeviceItem)search[1]).DUID, ((IDeviceItem)search[2]).DUID, ((IDeviceItem)search[3]).DUID });
+            Assert.Equal(4, search.Count);
+            Assert.Equal("3", ((IDeviceItem)search[0]).DeviceProperties.GetValueByName("Address"));
+            Assert.Equal("Net", ((IDeviceItem)search[0]).Type);
+            Assert.IsType<DockItem>(search[1]);
+
+            provider.ScanSingleDevice("NO&SUCH&0&1");
+            Assert.Empty(provider.SearchList);
         }
     }
 }

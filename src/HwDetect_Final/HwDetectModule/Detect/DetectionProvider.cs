@@ -789,9 +789,37 @@ namespace IXVEVO.Vision.HW.Detect
 
 
 
+        /// <summary>
+        /// Makes the SearchList from a fresh connection tree: the device with this device instance id,
+        /// followed by the hubs and controller it hangs on, with their WMI data merged and their types assigned
+        /// </summary>
+        /// <param name="DeviceInstanceID">the device instance id of the device, the last part of its device instance path</param>
         public void ScanSingleDevice(string DeviceInstanceID)
         {
-            
+            LogOut.Dbg3(19, "Entering ScanSingleDevice()", 0);
+            IDeviceList tempList = new DeviceList();
+            // setup the providers
+            DetectionSetupDI setupDI = new DetectionSetupDI();
+            // use this detectSetupDI as the sender.
+            setupDI.LogEventSender = LogOut.EventSender;
+
+            // Make the list
+            IDeviceList freshList = setupDI.MakeConnectionTree();
+            int foundIndex = freshList.FindIndexByDeviceInstanceID(DeviceInstanceID);
+            if (foundIndex != -1)
+            {
+                tempList.Add(freshList[foundIndex]);
+                foreach (string tmpParentID in ((IDeviceItem)freshList[foundIndex]).ParentIDList)
+                {
+                    int parentIndex = freshList.FindFirstIndexByFullDeviceID(tmpParentID);
+                    if (parentIndex != -1)
+                    {
+                        tempList.Add(freshList[parentIndex]);
+                    }
+                }
+            }
+            SearchList = AssignDeviceType(MergeCIMToDeviceList(tempList));
+            ResultItem = LogOut.Normal(20, string.Format("Scanned single device: {0}, {1} devices in the search list", DeviceInstanceID, SearchList.Count), 0);
         }
     }
 }
