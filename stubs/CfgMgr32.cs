@@ -44,9 +44,9 @@ namespace IXVEVO.Vision.HW.SetupDI
         internal static int CM_Get_Child(out uint pdnDevInst, uint dnDevInst, int ulFlags)
         {
             JArray tmpNodes = Nodes();
-            if (dnDevInst < RootDevInst || dnDevInst > tmpNodes.Count + 1)
+            pdnDevInst = 0;
+            if (!IsHandle(tmpNodes, dnDevInst))
             {
-                pdnDevInst = 0;
                 return CR_INVALID_DEVNODE;
             }
             return NextWithParent(tmpNodes, IDOf(tmpNodes, dnDevInst), 0, out pdnDevInst);
@@ -55,10 +55,14 @@ namespace IXVEVO.Vision.HW.SetupDI
         internal static int CM_Get_Sibling(out uint pdnDevInst, uint dnDevInst, int ulFlags)
         {
             JArray tmpNodes = Nodes();
-            if (dnDevInst <= RootDevInst || dnDevInst > tmpNodes.Count + 1)
+            pdnDevInst = 0;
+            if (!IsHandle(tmpNodes, dnDevInst))
             {
-                pdnDevInst = 0;
                 return CR_INVALID_DEVNODE;
+            }
+            if (dnDevInst == RootDevInst)
+            {
+                return CR_NO_SUCH_DEVNODE;
             }
             return NextWithParent(tmpNodes, ParentOf(tmpNodes, dnDevInst), (int)dnDevInst - 1, out pdnDevInst);
         }
@@ -66,7 +70,7 @@ namespace IXVEVO.Vision.HW.SetupDI
         internal static int CM_Get_Device_ID(uint dnDevInst, StringBuilder Buffer, int BufferLen, int ulFlags)
         {
             JArray tmpNodes = Nodes();
-            if (dnDevInst < RootDevInst || dnDevInst > tmpNodes.Count + 1)
+            if (!IsHandle(tmpNodes, dnDevInst))
             {
                 return CR_INVALID_DEVNODE;
             }
@@ -84,7 +88,7 @@ namespace IXVEVO.Vision.HW.SetupDI
             // REG_SZ
             pulRegDataType = 1;
             JArray tmpNodes = Nodes();
-            if (dnDevInst < RootDevInst || dnDevInst > tmpNodes.Count + 1)
+            if (!IsHandle(tmpNodes, dnDevInst))
             {
                 return CR_INVALID_DEVNODE;
             }
@@ -116,6 +120,11 @@ namespace IXVEVO.Vision.HW.SetupDI
                 returnValue = new JArray();
             }
             return returnValue;
+        }
+
+        private static bool IsHandle(JArray nodes, uint devInst)
+        {
+            return devInst >= RootDevInst && devInst <= nodes.Count + 1;
         }
 
         private static string IDOf(JArray nodes, uint devInst)
