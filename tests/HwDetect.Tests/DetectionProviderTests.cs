@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Management;
 using System.Xml;
 
@@ -72,6 +73,10 @@ namespace IXVEVO.Vision.HW.Detect.Tests
             Assert.Equal("Camera", single.Name);
             Assert.Equal("5", single.DeviceProperties.GetValueByName("Address"));
             Assert.Equal("Camera", single.DeviceProperties.ClassName);
+
+            // a machine whose WMI refuses Win32_PnPEntity gives no devices
+            File.WriteAllText(Environment.GetEnvironmentVariable("HWDETECT_MACHINE"), "{}");
+            Assert.Empty(provider.GetCIMCollectionFromPNPEntity());
         }
 
         [Fact]

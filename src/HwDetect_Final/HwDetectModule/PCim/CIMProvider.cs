@@ -25,7 +25,7 @@ namespace IXVEVO.Vision.HW.PCim
         /// </summary>
         /// <param name="inComingTable">the name of the table</param>
         /// <param name="inComingScope">the WMI namespace, such as root\CIMV2</param>
-        /// <returns>the instances</returns>
+        /// <returns>the instances, none when WMI refuses the table</returns>
         IList<ItemProperties> GetItemPropertiesListFromTable(string inComingTable, string inComingScope);
 
         /// <summary>
@@ -76,12 +76,16 @@ namespace IXVEVO.Vision.HW.PCim
         /// </summary>
         /// <param name="inComingTable">the name of the table</param>
         /// <param name="inComingScope">the WMI namespace, such as root\CIMV2</param>
-        /// <returns>the instances</returns>
+        /// <returns>the instances, none when WMI refuses the table</returns>
         public IList<ItemProperties> GetItemPropertiesListFromTable(string inComingTable, string inComingScope)
         {
             LogOut.Dbg3(800000, "Entering GetItemPropertiesListFromTable()", 0);
             IList<ManagementObject> tmpObjects = GetManagementObjectDataFromTable(inComingTable, inComingScope);
             IList<ItemProperties> returnValue = new List<ItemProperties>();
+            if (tmpObjects == null)
+            {
+                return returnValue;
+            }
             foreach (ManagementObject tmpObject in tmpObjects)
             {
                 ItemProperties tmpProperties = new ItemProperties();
