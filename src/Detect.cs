@@ -123,7 +123,6 @@ namespace IXVEVO.Vision.HW.Detect
         internal string FormatToXML()
         {
             LogOut.Dbg3(800000 + RtnCDetect.Code, "Entering FormatToXML()");
-            var tempString = "";
             var tempData = new XmlDocument();
             XmlElement tmpRoot = tempData.CreateElement("Devices");
             tempData.AppendChild(tmpRoot);
@@ -139,14 +138,12 @@ namespace IXVEVO.Vision.HW.Detect
                 }
                 tmpRoot.AppendChild(tmpDevice);
             }
-            tempString = tempData.OuterXml;
-            return tempString;
+            return tempData.OuterXml;
         }
 
         internal string FormatToJSON()
         {
             LogOut.Dbg3(800000 + RtnCDetect.Code, "Entering FormatToJSON()");
-            var tempString = "";
             return JsonConvert.SerializeObject(GetFormattedPNPEntityListWithConnections(), Newtonsoft.Json.Formatting.Indented);
         }
 

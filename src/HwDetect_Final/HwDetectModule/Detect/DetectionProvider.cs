@@ -200,8 +200,6 @@ namespace IXVEVO.Vision.HW.Detect
             public IDeviceList UpdateCIMDataFromPNPEntity(IDeviceList inComing)
         {
             LogOut.Dbg3(5, "Entering UpdateCIMDataFromPNPEntity()", 0);
-            IDeviceList returnValue = inComing;
-
             // 1 collect WIN32_PNPENTITY TABLE from cim status
             IList<ItemProperties> ItemPropertiesList = GetWin32PnpEntityList();
             int foundIndex = -1;
@@ -239,7 +237,7 @@ namespace IXVEVO.Vision.HW.Detect
             }
 
 
-            return returnValue;
+            return inComing;
         }
 
         private IList<ItemProperties> GetWin32PnpEntityList()
@@ -281,8 +279,7 @@ namespace IXVEVO.Vision.HW.Detect
         public IDeviceList ScanDevicesAndAssignTypes(double percentageOffset = 0.001, double updateRange = 100.0)
         {
             LogOut.Dbg3(6, "Entering ScanDevicesAndAssignTypes()", 0);
-            IDeviceList returnValue = new DeviceList();
-            returnValue = InitialScan(percentageOffset, updateRange / 2);
+            IDeviceList returnValue = InitialScan(percentageOffset, updateRange / 2);
             ResultItem = LogOut.SetUpdatePercentage(updateRange / 2, 100, 100, 0);
             ResultItem = LogOut.Notify(2, "Initial Scan complete.", ResultItem.PercentComplete);
             returnValue = AssignDeviceType(returnValue, ResultItem.PercentComplete, updateRange / 2);
@@ -692,9 +689,8 @@ namespace IXVEVO.Vision.HW.Detect
         protected IList<System.Management.ManagementObject> DiscoverAllFromDeviceManager()
         {
             LogOut.Dbg3(13, "Entering DiscoverAllFromDeviceManager()", 0);
-            IList<System.Management.ManagementObject> returnValue = new List< System.Management.ManagementObject>();
             DetectionWMI detectWMI = new DetectionWMI();
-            returnValue = detectWMI.DiscoverAllFromDeviceManager();
+            IList<System.Management.ManagementObject> returnValue = detectWMI.DiscoverAllFromDeviceManager();
             ResultItem = LogOut.Normal(3, "detectWMI.DiscoverAllFromDeviceManager()", 0);
             LogOut.EventSender.OnNotify(new LoggerEventArgs(ResultItem));
             return returnValue;
@@ -751,10 +747,8 @@ namespace IXVEVO.Vision.HW.Detect
             // Then we get all the pnPE entity list from cim
             IList<ItemProperties> win32_PNPEList = GetWin32PnpEntityList();
             ResultItem = LogOut.Notify(6, "Second list collected.", 0);
-            IDeviceList foundList = new DeviceList();
             int foundIndex;
             int count = 0;
-            double oldPercenageHolder = currentPercentageHolder;
             foreach (ItemProperties onePNPE in win32_PNPEList)
             {
                

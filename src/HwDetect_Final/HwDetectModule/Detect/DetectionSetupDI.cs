@@ -85,7 +85,6 @@ namespace IXVEVO.Vision.HW.Detect
             IDeviceList returnValue = new DeviceList();
             currentPercentageHolder = percentageOffset;
             updateRangeHolder = updateRange;
-            double oldUpdatePercentage = currentPercentageHolder;
 
             IXVEVO.Vision.HW.Devices.IDeviceItem tmpItem;
             int foundCount = 0;
