@@ -165,7 +165,7 @@ namespace IXVEVO.Vision.HW.Detect
             foreach(ItemProperties tmpItemProperties in pnpEntityItemPropertiesList)
             {
                 tempDeviceItem = new DeviceItem(tmpItemProperties);
-                returnValue.Add((IListDevice)tempDeviceItem);
+                returnValue.Add(tempDeviceItem);
 
                 // we looped the findings now we need to add them to the out going list
                 ResultItem = LogOut.Normal(1, string.Format("Adding device: {0}", tempDeviceItem.Name) ,0);
@@ -243,7 +243,7 @@ namespace IXVEVO.Vision.HW.Detect
         private IList<ItemProperties> GetWin32PnpEntityList()
         {
             
-            return ((ICimProvider)new CIMProvider()).GetItemPropertiesListFromTable(CIMData.CIMTables["WIN32_PNPENTITY"], "root\\CIMV2");
+            return new CIMProvider().GetItemPropertiesListFromTable(CIMData.CIMTables["WIN32_PNPENTITY"], "root\\CIMV2");
 
         }
 
@@ -316,11 +316,11 @@ namespace IXVEVO.Vision.HW.Detect
             while (count < inComing.Count)
             {
                 ResultItem = LogOut.SetUpdatePercentage(count, inComing.Count, updateRange, percentageOffset);
-                ((IDeviceItem)inComing[count]).SetInitialType(DockData.GetDockCodeNameFromID(((IDeviceItem)inComing[count]).DeviceID));
+                ((IDeviceItem)inComing[count]).SetInitialType(DockData.GetDockCodeNameFromID(inComing[count].DeviceID));
 
                 if (((IDeviceItem)inComing[count]).Type == "Dock")
                 {
-                    inComing[count] = (IListDevice)new DockItem((DeviceItem)inComing[count]);
+                    inComing[count] = new DockItem((DeviceItem)inComing[count]);
                 }
                 ResultItem = LogOut.Notify(4, string.Format("Assigned type:{0}, to device:{1}", ((IDeviceItem)inComing[count]).Type, inComing[count].DeviceID), ResultItem.PercentComplete);
 

@@ -86,7 +86,7 @@ namespace IXVEVO.Vision.HW.Detect
             currentPercentageHolder = percentageOffset;
             updateRangeHolder = updateRange;
 
-            IXVEVO.Vision.HW.Devices.IDeviceItem tmpItem;
+            IDeviceItem tmpItem;
             int foundCount = 0;
             // create a list of device nodes that we can access later
             IList<DeviceNode> nodeList = DIConnections.AllClassConnections();
@@ -96,7 +96,7 @@ namespace IXVEVO.Vision.HW.Detect
             {
                 foundCount++;
                 tmpItem = FillItemFromDeviceNode(tmpNode);
-                    returnValue.Add((IListDevice)tmpItem);
+                    returnValue.Add(tmpItem);
 
                     if (currentPercentageHolder > 0)
                     {
