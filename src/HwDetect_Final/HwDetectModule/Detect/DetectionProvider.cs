@@ -386,20 +386,20 @@ namespace IXVEVO.Vision.HW.Detect
 
             // Make the list
             IDeviceList freshList = setupDI.MakeConnectionTree(currentPercentageHolder, updateRangeHolder);
-            IDeviceList outComingList1 = CheckForDroppedDevices(listToCompare, currentPercentageHolder, updateRange);
+            IDeviceList droppedList = CheckForDroppedDevices(listToCompare, currentPercentageHolder, updateRange);
            
-            IDeviceList outComingList2 = CheckForAddedDevices(listToCompare, currentPercentageHolder, updateRange);
+            IDeviceList addedList = CheckForAddedDevices(listToCompare, currentPercentageHolder, updateRange);
 
-            int count = outComingList2.Count;
+            int count = addedList.Count;
             while(count >0)
             {
                 count--;
-                outComingList1.Add(outComingList2[count]);
+                droppedList.Add(addedList[count]);
             }
 
             currentPercentageHolder = setupDI.ResultItem.PercentComplete;
             EndProgress(updateRange);
-            return outComingList1;
+            return droppedList;
 
         }
 
