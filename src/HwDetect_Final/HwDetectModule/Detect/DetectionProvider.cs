@@ -627,7 +627,7 @@ namespace IXVEVO.Vision.HW.Detect
                         returnValue = GetUSBAddressPath((IDeviceItem)inComingList[parentIndex], inComingList);
                     }
                 }
-                if (portAddress != "NULL" && portAddress != string.Empty && portAddress != "")
+                if (portAddress != "NULL" && portAddress != string.Empty)
                     {
                         // it is only necessary to add the info to the tail because the root recursively calls itself up
                         if (returnValue != string.Empty)
