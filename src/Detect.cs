@@ -26,7 +26,7 @@ namespace IXVEVO.Vision.HW.Detect
                 case "FillSubTableListByTable":
                     tempItem.Component = "FillSubTableListByTable";
                     tempItem.Data = inComingObj.FillSubTableListByTable((string)inComingData);
-                    tempItem.DataType = typeof(IList<System.Management.ManagementObject>);
+                    tempItem.DataType = typeof(IList<ManagementObject>);
                     if (tempItem.Data == null)
                     {
                         tempItem.DataType = null;
